@@ -11,8 +11,8 @@ namespace ProjectPRIRATIX
 		
 		public ProjectDataSet()
 		{
-			this.strSelectFolder = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
-			this.strWriteFolder  = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+			this.strSelectFolder = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System) + "/");
+			this.strWriteFolder  = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System) + "/");
 		}
 	}
 }
