@@ -82,5 +82,21 @@ namespace ProjectPRIRATIX.Tests
 			Assert.True(this.bResult);
 			Assert.Equal(Expected, this.Frame.Condition);
 		}
+
+		[Fact]
+		public void CrcAndPaddedMpeg2FramesAreAccepted()
+		{
+			/* MPEG-1 128 kbit/s 44.1 kHz with CRC: 417 bytes, CRC included. */
+			Store(Repeat(Frame(0xFA, 0x90, 0x00, 417), 3));
+			Assert.True(this.bResult);
+			Assert.Equal(1251, this.Frame.iFrameSize);
+
+			/* MPEG-2 32 kbit/s 22.05 kHz: 105 bytes padded, 104 not. */
+			byte[] Padded = Frame(0xF3, 0x42, 0x00, 105);
+			Store(Join(Padded, Frame(0xF3, 0x40, 0x00, 104), Padded));
+			Assert.True(this.bResult);
+			Assert.Equal(IlluminateSignal.Condition.cdAllOk, this.Frame.Condition);
+			Assert.Equal(315, this.Frame.iFrameSize);
+		}
 	}
 }

@@ -273,6 +273,9 @@ namespace ProjectPRIRATIX
                 {
                     bError = true;
                 }
+                if(FrameInfo.iId == 2) {
+                    iSize /= 2;
+                }
                 iSize += (FrameInfo.bPadding ? 1 : 0);
             }
 
@@ -281,10 +284,6 @@ namespace ProjectPRIRATIX
                 return;
             }
 
-            if(FrameInfo.iId == 2) {
-                iSize /= 2;
-            }
-            iSize += (FrameInfo.bProtect ? 2 : 0);
             FrameInfo.iFrameSize = iSize;
 
         }
