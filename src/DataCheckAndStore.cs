@@ -204,23 +204,23 @@ namespace ProjectPRIRATIX
             if(Data.GetLength(0) < (iIndex + 4)) {
                 return false;
             }
-            Byte[] Component = new Byte[4];
-            Array.Copy(Data, iIndex, Component, 0, 4);
+            Byte[] Header = new Byte[4];
+            Array.Copy(Data, iIndex, Header, 0, 4);
 
-            if(Component[0] != 0xFF || ((Component[1] & 0xF0) != 0xF0)) {
+            if(Header[0] != 0xFF || ((Header[1] & 0xF0) != 0xF0)) {
                 return false;
             }
-            FrameInfo.iId = ((Component[1] & 0x18) >> 3);
-            FrameInfo.iLayer = ((Component[1] & 0x06) >> 1);
-            FrameInfo.bProtect = (((Component[1] & 0x01) != 0) ? false : true);
-            FrameInfo.iBitrate = ((Component[2] & 0xF0) >> 4);
-            FrameInfo.iSamplerate = ((Component[2] & 0x0C) >> 2);
-            FrameInfo.bPadding = (((Component[2] & 0x02) >> 1) == 0 ? false : true);
-            FrameInfo.iChannel = ((Component[3] & 0xC0) >> 6);
-            FrameInfo.iExmode = ((Component[3] & 0x30) >> 4);
-            FrameInfo.bCopyright = (((Component[3] & 0x08) >> 3) == 0 ? false : true);
-            FrameInfo.bOriginal = (((Component[3] & 0x04) >> 2) == 0 ? false : true);
-            FrameInfo.iEmphasis = (Component[3] & 0x03);
+            FrameInfo.iId = ((Header[1] & 0x18) >> 3);
+            FrameInfo.iLayer = ((Header[1] & 0x06) >> 1);
+            FrameInfo.bProtect = (((Header[1] & 0x01) != 0) ? false : true);
+            FrameInfo.iBitrate = ((Header[2] & 0xF0) >> 4);
+            FrameInfo.iSamplerate = ((Header[2] & 0x0C) >> 2);
+            FrameInfo.bPadding = (((Header[2] & 0x02) >> 1) == 0 ? false : true);
+            FrameInfo.iChannel = ((Header[3] & 0xC0) >> 6);
+            FrameInfo.iExmode = ((Header[3] & 0x30) >> 4);
+            FrameInfo.bCopyright = (((Header[3] & 0x08) >> 3) == 0 ? false : true);
+            FrameInfo.bOriginal = (((Header[3] & 0x04) >> 2) == 0 ? false : true);
+            FrameInfo.iEmphasis = (Header[3] & 0x03);
 
             GetFrameSize(ref FrameInfo);
             if(FrameInfo.iLayer != 1) {

@@ -112,7 +112,7 @@ namespace ProjectPRIRATIX
 		/* Private method. */
 		private void Redraw(Graphics Grp)
 		{
-			Pen grayPen = new Pen(Color.Black);
+			Pen blackPen = new Pen(Color.Black);
 			int iData;
 			switch (this.DispColorNum) {
 				case IlluminateSignal.Condition.cdDefault:
@@ -154,8 +154,8 @@ namespace ProjectPRIRATIX
 					this.iWidth - i*(this.iWidth - this.iCenterX)/this.iDrawDelta - i*this.iCenterX/this.iDrawDelta, 
 					this.iHeight- i*(this.iHeight- this.iCenterY)/this.iDrawDelta - i*this.iCenterY/this.iDrawDelta);
 			}
-			Grp.DrawRectangle(grayPen, 0, 0, this.iWidth - 1 - 0,     this.iHeight - 1 - 0);
-			Grp.DrawRectangle(grayPen, 2, 2, this.iWidth - 1 - 2 - 2, this.iHeight - 1 - 2 - 2);
+			Grp.DrawRectangle(blackPen, 0, 0, this.iWidth - 1 - 0,     this.iHeight - 1 - 0);
+			Grp.DrawRectangle(blackPen, 2, 2, this.iWidth - 1 - 2 - 2, this.iHeight - 1 - 2 - 2);
 		}
 	}
 }
