@@ -44,7 +44,6 @@ namespace ProjectPRIRATIX
                 MPEGFrame MasterFrame = new MPEGFrame();
                 MPEGFrame FrameInfo = new MPEGFrame();
                 Boolean bFirst = true;
-                Byte[] StoreData;
                 Int32 iStoreSize;
 
                 //check file
@@ -101,11 +100,9 @@ namespace ProjectPRIRATIX
                     }
 
 
-                    StoreData = new Byte[iStoreSize];
-                    Array.Copy(MasterData, 0, StoreData, 0, iSize);
-                    Trans(ref StoreData);
                     StoreArea = new Byte[iStoreSize];
-                    Array.Copy(StoreData, 0, StoreArea, 0, iStoreSize);
+                    Array.Copy(MasterData, 0, StoreArea, 0, iSize);
+                    Trans(ref StoreArea);
                     Frame.iFrameSize = iStoreSize;
                     if (iStoreSize < (200 * 4096))
                     {
@@ -155,8 +152,7 @@ namespace ProjectPRIRATIX
                 && bID3V1Check[1] == 0x41
                 && bID3V1Check[2] == 0x47)
             {
-                Byte[] MasterData = new Byte[iSize];
-                Array.Copy(Data, 0, MasterData, 0, iSize);
+                Byte[] MasterData = Data;
                 iSize = iSize - 128;
                 Data = new Byte[iSize];
                 Array.Copy(MasterData, 0, Data, 0, iSize);
@@ -190,8 +186,7 @@ namespace ProjectPRIRATIX
                     return false;
                 }
 
-                Byte[] MasterData = new Byte[iSize];
-                Array.Copy(Data, 0, MasterData, 0, iSize);
+                Byte[] MasterData = Data;
                 iSize = iSize - iHeaderSize;
                 Data = new Byte[iSize];
                 Array.Copy(MasterData, iHeaderSize, Data, 0, iSize);
