@@ -207,14 +207,14 @@ namespace ProjectPRIRATIX
             }
             FrameInfo.iId = ((Header[1] & 0x18) >> 3);
             FrameInfo.iLayer = ((Header[1] & 0x06) >> 1);
-            FrameInfo.bProtect = (((Header[1] & 0x01) != 0) ? false : true);
+            FrameInfo.bProtect = ((Header[1] & 0x01) == 0);
             FrameInfo.iBitrate = ((Header[2] & 0xF0) >> 4);
             FrameInfo.iSamplerate = ((Header[2] & 0x0C) >> 2);
-            FrameInfo.bPadding = (((Header[2] & 0x02) >> 1) == 0 ? false : true);
+            FrameInfo.bPadding = ((Header[2] & 0x02) != 0);
             FrameInfo.iChannel = ((Header[3] & 0xC0) >> 6);
             FrameInfo.iExmode = ((Header[3] & 0x30) >> 4);
-            FrameInfo.bCopyright = (((Header[3] & 0x08) >> 3) == 0 ? false : true);
-            FrameInfo.bOriginal = (((Header[3] & 0x04) >> 2) == 0 ? false : true);
+            FrameInfo.bCopyright = ((Header[3] & 0x08) != 0);
+            FrameInfo.bOriginal = ((Header[3] & 0x04) != 0);
             FrameInfo.iEmphasis = (Header[3] & 0x03);
 
             GetFrameSize(ref FrameInfo);
